@@ -28,7 +28,7 @@ public static partial class Program
     Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline((("Model in " + filename) + " parsed."));
     // These stages run in order, and each one consumes the result of the one before: LTS, then
     // IMC, then the delimited IMC, then the MDP.
-    TransitionSystem lts = m.toLTS();
+    LabelledTransitionSystem lts = m.toLTS();
     Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("LTS computed.");
     ab_markov_chain imc = m.toIMC(lts);
     Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("IMC computed.");
@@ -190,7 +190,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == indexedStates[Index];
+      return tr.TargetState == indexedStates[Index];
     }
   }
   /// <summary>
@@ -243,7 +243,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == this.ExpectedState;
+      return tr.TargetState == this.ExpectedState;
     }
   }
   /// <summary>
@@ -279,7 +279,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == indexedS[Index];
+      return tr.TargetState == indexedS[Index];
     }
   }
   /// <summary>
@@ -298,7 +298,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == indexedStates[i];
+      return tr.TargetState == indexedStates[i];
     }
   }
   /// <summary>
@@ -350,7 +350,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == this.ExpectedState;
+      return tr.TargetState == this.ExpectedState;
     }
   }
   /// <summary>
@@ -383,7 +383,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == indexedS[Index];
+      return tr.TargetState == indexedS[Index];
     }
   }
   /// <summary>
@@ -407,7 +407,7 @@ public static partial class Program
       Model m = AMSR.AMSR_Parser.AMSR_Parser.Parse(filename);
       m.state_space_limit = limit;
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline((("Model in " + filename) + " parsed."));
-      TransitionSystem lts = m.toLTS();
+      LabelledTransitionSystem lts = m.toLTS();
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("LTS computed.");
       ab_markov_chain imc = m.toIMC(lts);
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("IMC computed.");
@@ -466,7 +466,7 @@ public static partial class Program
       // The default cap used whenever no limit argument is given.
       m.state_space_limit = 10000;
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline((("Model in " + filename) + " parsed."));
-      TransitionSystem lts = m.toLTS();
+      LabelledTransitionSystem lts = m.toLTS();
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("LTS computed.");
       ab_markov_chain imc = m.toIMC(lts);
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("IMC computed.");
@@ -546,7 +546,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == indexedStates[Index];
+      return tr.TargetState == indexedStates[Index];
     }
   }
   /// <summary>
@@ -595,7 +595,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == this.ExpectedState;
+      return tr.TargetState == this.ExpectedState;
     }
   }
   /// <summary>
@@ -625,7 +625,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == indexedS[Index];
+      return tr.TargetState == indexedS[Index];
     }
   }
   internal partial class CommandLineAction : FastFunc<Unit, Unit>
@@ -649,7 +649,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == indexedStates[Index];
+      return tr.TargetState == indexedStates[Index];
     }
   }
   /// <summary>
@@ -698,7 +698,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == this.ExpectedState;
+      return tr.TargetState == this.ExpectedState;
     }
   }
   /// <summary>
@@ -728,7 +728,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == indexedS[Index];
+      return tr.TargetState == indexedS[Index];
     }
   }
   /// <summary>
@@ -750,7 +750,7 @@ public static partial class Program
       Model m = AMSR.AMSR_Parser.AMSR_Parser.Parse(filename);
       m.state_space_limit = limit;
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline((("Model in " + filename) + " parsed."));
-      TransitionSystem lts = m.toLTS();
+      LabelledTransitionSystem lts = m.toLTS();
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("LTS computed.");
       ab_markov_chain imc = m.toIMC(lts);
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("IMC computed.");
@@ -811,7 +811,7 @@ public static partial class Program
       Model m = AMSR.AMSR_Parser.AMSR_Parser.Parse(filename);
       m.state_space_limit = 10000;
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline((("Model in " + filename) + " parsed."));
-      TransitionSystem lts = m.toLTS();
+      LabelledTransitionSystem lts = m.toLTS();
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("LTS computed.");
       ab_markov_chain imc = m.toIMC(lts);
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("IMC computed.");
@@ -883,7 +883,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == indexedStates[Index];
+      return tr.TargetState == indexedStates[Index];
     }
   }
   [System.Serializable]
@@ -929,7 +929,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == this.ExpectedState;
+      return tr.TargetState == this.ExpectedState;
     }
   }
   /// <summary>
@@ -962,7 +962,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.s == indexedS[Index];
+      return tr.TargetState == indexedS[Index];
     }
   }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
 
-public static class Program
+public static partial class Program
 {
     public static List<Double> execute(String command, String par, String filename)
     {
@@ -61,11 +61,8 @@ public static class Program
         try
         {
             Process p = new Process();
-            // With UseShellExecute false, FileName is taken as one executable name. "sh prism" is
-            // therefore looked up as a single file with a space in its name, not as sh running
-            // prism.
-            p.StartInfo.FileName = "sh prism";
-            p.StartInfo.Arguments = par;
+            p.StartInfo.FileName = "sh";
+            p.StartInfo.Arguments = "prism " + par;
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.RedirectStandardOutput = true;
             p.StartInfo.WorkingDirectory = System.Environment.CurrentDirectory;
@@ -128,10 +125,8 @@ public static class Program
         try
         {
             Process p = new Process();
-            // With UseShellExecute false, the whole string "sh prism" is the executable name, not
-            // a program and its argument.
-            p.StartInfo.FileName = "sh prism";
-            p.StartInfo.Arguments = par;
+            p.StartInfo.FileName = "sh";
+            p.StartInfo.Arguments = "prism " + par;
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.RedirectStandardOutput = true;
             p.StartInfo.WorkingDirectory = System.Environment.CurrentDirectory;
@@ -240,7 +235,7 @@ public static class Program
         }
     }
 
-    internal class ArgsRunner : Microsoft.FSharp.Core.FastFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
+    internal partial class ArgsRunner : Microsoft.FSharp.Core.FastFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
     {
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
         public string[] args;
@@ -347,7 +342,7 @@ public static class Program
         public override bool Invoke(AMSR.mdp_transition tr)
         {
 
-            return tr.s == StateId;
+            return tr.TargetState == StateId;
         }
     }
 
@@ -385,11 +380,11 @@ public static class Program
 
             // Position must be within indexedS, or an IndexOutOfRangeException is thrown for each
             // transition tested.
-            return tr.s == indexedS[Position];
+            return tr.TargetState == indexedS[Position];
         }
     }
 
-    internal class ArgsLauncher : Microsoft.FSharp.Core.FastFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
+    internal partial class ArgsLauncher : Microsoft.FSharp.Core.FastFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
     {
         public string[] args;
         internal ArgsLauncher(string[] args)
@@ -502,7 +497,7 @@ public static class Program
         {
 
 
-            return tr.s == StateId;
+            return tr.TargetState == StateId;
         }
     }
 
@@ -537,7 +532,7 @@ public static class Program
         {
 
 
-            return tr.s == indexedS[Position];
+            return tr.TargetState == indexedS[Position];
         }
     }
 
@@ -639,7 +634,7 @@ public static class Program
         {
 
 
-            return tr.s == StateId;
+            return tr.TargetState == StateId;
         }
     }
 
@@ -674,7 +669,7 @@ public static class Program
         {
 
 
-            return tr.s == indexedS[Position];
+            return tr.TargetState == indexedS[Position];
         }
     }
 
@@ -722,8 +717,8 @@ public static class Program
 
 
             // Property.id indexes the multiset's array directly, so it must be a valid position in
-            // s.ar.
-            return predicate.Invoke(s.ar[Property.id]);
+            // s.Elements.
+            return predicate.Invoke(s.Elements[Property.id]);
         }
     }
 
@@ -781,25 +776,25 @@ public static class Program
         public override bool Invoke(int a)
         {
 
-            AMSR.rel relation = Property.relation;
+            AMSR.Relation relation = Property.relation;
 
-            if (relation == AMSR.rel.@greater)
+            if (relation == AMSR.Relation.great)
             {
                 return a > Property.value;
             }
-            else if (relation == AMSR.rel.greater_or_equal)
+            else if (relation == AMSR.Relation.GreaterOrEqual)
             {
                 return a >= Property.value;
             }
-            else if (relation == AMSR.rel.equal)
+            else if (relation == AMSR.Relation.equal)
             {
                 return a == Property.value;
             }
-            else if (relation == AMSR.rel.less_or_equal)
+            else if (relation == AMSR.Relation.LessOrEqual)
             {
                 return a <= Property.value;
             }
-            else if (relation == AMSR.rel.less)
+            else if (relation == AMSR.Relation.less)
             {
                 return a < Property.value;
             }

@@ -87,7 +87,7 @@ namespace AMSR
 
             // Unlike ToImc, the chain goes through cutIMC after toIMC, so callers get the cut-down
             // chain rather than the full one.
-            var delimited_iMC = this.cutIMC(iMC);
+            var delimited_iMC = Model.cutIMC(iMC);
 
             return delimited_iMC;
         }

@@ -61,7 +61,7 @@ namespace AMSR
 
         public Set<Tuple<int, interval, int>> get_i_transitions(int s1, int s2)
         {
-            return SetModule.filter<Tuple<int, interval, int>>(new MdpSetOperations.FirstAndThirdMatcher(s1), indexedPtr);
+            return SetModule.filter<Tuple<int, interval, int>>(new MdpSetOperations.FirstAndThirdMatcher(s1, s2), indexedPtr);
         }
 
         /// <summary>
@@ -71,6 +71,17 @@ namespace AMSR
         {
             return SetModule.map<Tuple<int, interval, int>, int>(new MdpSetOperations.ThirdItemSelector(),
                 SetModule.filter<Tuple<int, interval, int>>(new MdpSetOperations.FirstItemEqualsFilter(s1), indexedPtr));
+        }
+
+        /// <summary>
+        /// One edge per transition, labelled with its interval as fractions.
+        /// </summary>
+        public Microsoft.Glee.Drawing.Graph ToGLEEGraph()
+        {
+            Microsoft.Glee.Drawing.Graph graph = new Microsoft.Glee.Drawing.Graph();
+            foreach (Tuple<multiset, interval, multiset> t in transitionRelation.Transitions)
+                graph.AddEdge(t.Item1.ToString(), t.Item2.ToFractionString(), t.Item3.ToString());
+            return graph;
         }
     }
 

@@ -2138,9 +2138,10 @@ namespace Analysis
     [System.Serializable]
     internal class FirstAndThirdMatcher : FastFunc<Tuple<int, AMSR.interval, int>, bool>
     {
-      internal FirstAndThirdMatcher(int stateValue)
+      internal FirstAndThirdMatcher(int stateValue, int targetValue)
       {
         this.stateValue = stateValue;
+        this.targetValue = targetValue;
       }
 
       public override bool Invoke(Tuple<int, AMSR.interval, int> tupledArg)
@@ -2148,11 +2149,13 @@ namespace Analysis
         int item = tupledArg.Item1;
         AMSR.interval item2 = tupledArg.Item2;
         int item3 = tupledArg.Item3;
-        // Matches only a self-loop on stateValue, meaning both the source and the target equal it.
-        return item == stateValue && item3 == stateValue;
+        // Matches the transitions from stateValue to targetValue.
+        return item == stateValue && item3 == targetValue;
       }
 
       public int stateValue;
+
+      public int targetValue;
     }
 
     [System.Serializable]

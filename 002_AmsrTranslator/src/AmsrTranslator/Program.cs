@@ -47,10 +47,10 @@ namespace AmsrTranslator
         switch (Program.CommandArgs.Length - 2)
         {
           case 0:
-            new Program.EmptyUnitAction().Invoke(null);
+            new Program.ArgsTranslationDefault().Invoke(null);
             break;
           case 1:
-            new Program.PlaceholderUnitAction().Invoke(null);
+            new Program.ArgsTranslationWithLimit().Invoke(null);
             break;
           default:
             Pervasives.print_endline("Usage : AMSR-translator.exe <input_file_path> [<state_space_limit>] [-u]");

@@ -1,0 +1,10 @@
+namespace AmsrTranslator
+{
+  internal static class EntryPoint
+  {
+    public static void Main()
+    {
+      Launcher.Execute();
+    }
+  }
+}
