@@ -30,7 +30,7 @@ namespace Microsoft.Glee.GraphViewerGdi
 
     public class GraphRenderer
     {
-        private const int CellWidth = 160, CellHeight = 100, BoxWidth = 110, BoxHeight = 30;
+        private const int CellWidth = 160, CellHeight = 100, BoxWidth = 110, BoxHeight = 30, Stagger = 24;
         private readonly Graph graph;
         private readonly Dictionary<string, Point> centres = new Dictionary<string, Point>();
 
@@ -45,22 +45,32 @@ namespace Microsoft.Glee.GraphViewerGdi
             int columns = Math.Max(1, (int)Math.Ceiling(Math.Sqrt(graph.Nodes.Count)));
             int rows = Math.Max(1, (graph.Nodes.Count + columns - 1) / columns);
             for (int i = 0; i < graph.Nodes.Count; i++)
-                centres[graph.Nodes[i]] = new Point(i % columns * CellWidth + CellWidth / 2, i / columns * CellHeight + CellHeight / 2);
+                centres[graph.Nodes[i]] = new Point(i % columns * CellWidth + CellWidth / 2, i / columns * CellHeight + CellHeight / 2 + i % 2 * Stagger);
             graph.Width = columns * CellWidth;
-            graph.Height = rows * CellHeight;
+            graph.Height = rows * CellHeight + Stagger;
         }
 
+        /// <summary>Lines for the edges (a loop above the box for an edge to itself), boxes for the nodes, then the edge labels.</summary>
         public void Render(Image image)
         {
             using (var g = Graphics.FromImage(image))
             using (var font = new Font(FontFamily.GenericSansSerif, 8))
             {
                 g.Clear(Color.White);
+                var labels = new List<KeyValuePair<string, Point>>();
                 foreach (string[] edge in graph.Edges)
                 {
                     Point a = centres[edge[0]], b = centres[edge[2]];
-                    g.DrawLine(Pens.Gray, a, b);
-                    g.DrawString(edge[1], font, Brushes.Blue, (a.X + b.X) / 2, (a.Y + b.Y) / 2);
+                    if (edge[0] == edge[2])
+                    {
+                        g.DrawEllipse(Pens.Gray, a.X - 12, a.Y - BoxHeight / 2 - 16, 24, 20);
+                        labels.Add(new KeyValuePair<string, Point>(edge[1], new Point(a.X + 12, a.Y - BoxHeight / 2 - 18)));
+                    }
+                    else
+                    {
+                        g.DrawLine(Pens.Gray, a, b);
+                        labels.Add(new KeyValuePair<string, Point>(edge[1], new Point((a.X + b.X) / 2, (a.Y + b.Y) / 2)));
+                    }
                 }
                 foreach (var node in centres)
                 {
@@ -69,6 +79,8 @@ namespace Microsoft.Glee.GraphViewerGdi
                     g.DrawRectangle(Pens.Black, box);
                     g.DrawString(node.Key, font, Brushes.Black, box, new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center });
                 }
+                foreach (var label in labels)
+                    g.DrawString(label.Key, font, Brushes.Blue, label.Value);
             }
         }
     }
