@@ -215,15 +215,10 @@ namespace Microsoft.FSharp.Core
 
     public enum SourceConstructFlags
     {
-        None,
-        SumType,
-        RecordType,
         ObjectType,
         Field,
-        Exception,
         Closure,
         Module,
-        UnionCase,
         Value
     }
 
@@ -232,17 +227,11 @@ namespace Microsoft.FSharp.Core
     {
         public CompilationMappingAttribute(SourceConstructFlags flags)
         {
-            SourceConstruct = flags;
         }
 
         public CompilationMappingAttribute(SourceConstructFlags flags, int sequenceNumber)
         {
-            SourceConstruct = flags;
-            SequenceNumber = sequenceNumber;
         }
-
-        public SourceConstructFlags SourceConstruct { get; }
-        public int SequenceNumber { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property)]
@@ -250,10 +239,7 @@ namespace Microsoft.FSharp.Core
     {
         public OverloadIDAttribute(string id)
         {
-            Id = id;
         }
-
-        public string Id { get; }
     }
 
     /// <summary>The exception that failwith raises.</summary>
