@@ -70,14 +70,13 @@ namespace AMSR
                     tr.Transitions = tr.Transitions.Add(new Tuple<multiset, interval, multiset>(s, new interval(1d, 1d), s));
                     continue;
                 }
+                multiset[] targets = SetModule.to_array(next);
+                interval[] rates = System.Array.ConvertAll(targets, t => lts.getRate(s, t));
                 interval E = new interval(0d, 0d);
-                foreach (multiset t in next)
-                    E = interval.add(E, lts.getRate(s, t));
-                foreach (multiset t in next)
-                {
-                    interval R = lts.getRate(s, t);
-                    tr.Transitions = tr.Transitions.Add(new Tuple<multiset, interval, multiset>(s, new interval(R.low / E.up, R.up / E.low), t));
-                }
+                foreach (interval R in rates)
+                    E = interval.add(E, R);
+                for (int i = 0; i < targets.Length; i++)
+                    tr.Transitions = tr.Transitions.Add(new Tuple<multiset, interval, multiset>(s, new interval(rates[i].low / E.up, rates[i].up / E.low), targets[i]));
             }
             int max = 0;
             foreach (int count in lts.maximum_values_state.elements)
