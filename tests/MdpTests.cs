@@ -48,6 +48,13 @@ namespace AMSR.Tests
         }
 
         [Fact]
+        public void FractionLabelsPutTheSignOnTheNominator()
+        {
+            Assert.Equal(new myMath.Rational(-1, 1), new myMath.Rational(1, -1));
+            Assert.Equal("[-1/2,3/4]", new interval(-0.5, 0.75).ToFractionString());
+        }
+
+        [Fact]
         public void GraphImageHasTheLayoutsSize()
         {
             ab_markov_chain chain = AMSR_Parser.AMSR_Parser.Parse(Path.Combine(TestFiles.Root, "examples", "race.amsr")).toDelimitedIMC();

@@ -79,8 +79,8 @@ namespace myMath {
 		
 		public int CompareTo(object o) {
 			Rational tmp = this - (Rational)o;
-            // Multiplies both signs because the denominator can stay negative, e.g. new
-            // Rational(1, -2).
+            // Multiplies both signs; norm keeps the denominator positive, so this is the
+            // nominator's sign.
             return Math.Sign(tmp.nominator) * Math.Sign(tmp.denominator);
 		}
 
@@ -119,11 +119,11 @@ namespace myMath {
 		}
 		
 		/// <summary>
-		/// Divides both parts by their gcd, so 12/18 becomes 2/3 and any zero becomes 0/1; a
-		/// negative denominator keeps its sign here.
+		/// Divides both parts by their gcd, so 12/18 becomes 2/3 and any zero becomes 0/1; the
+		/// gcd takes the denominator's sign, so the sign moves to the nominator: 1/-2 becomes -1/2.
 		/// </summary>
 		private void norm() {
-			long gcd = Rational.gcd(nominator, denominator);
+			long gcd = Math.Abs(Rational.gcd(nominator, denominator)) * Math.Sign(denominator);
 			if (gcd != 1) {
 				nominator /= gcd;
 				denominator /= gcd;
