@@ -70,6 +70,14 @@ namespace AMSR.Tests
         }
 
         [Fact]
+        public void EqualStatesIntervalsAndChoicesHashAlike()
+        {
+            Assert.Single(new System.Collections.Generic.HashSet<multiset> { State(1, 2, 0), State(1, 2, 0) });
+            Assert.Single(new System.Collections.Generic.HashSet<interval> { new interval(0.2, 0.8), new interval(0.2, 0.8) });
+            Assert.Single(new System.Collections.Generic.HashSet<mdp_alternative> { new mdp_alternative(0.2, 1), new mdp_alternative(0.2 + 1e-12, 1) });
+        }
+
+        [Fact]
         public void CutImcTightensEachIntervalAgainstTheOthers()
         {
             Model m = AMSR_Parser.AMSR_Parser.Parse(TestFiles.Model(TwoRules));

@@ -49,6 +49,19 @@ namespace AMSR.Tests
         }
 
         [Fact]
+        public void SymbolTableGivesAFreedSlotToTheNextSymbol()
+        {
+            var symbols = new SymbolTable<string>();
+            symbols.add("A");
+            symbols.add("B");
+            symbols.remove("A");
+
+            Assert.Equal(0, symbols.add("C"));
+            Assert.Equal(("C", 0), (symbols.get(0).Value, symbols.inverse_get("C").Value));
+            Assert.Equal(("B", 1), (symbols.get(1).Value, symbols.inverse_get("B").Value));
+        }
+
+        [Fact]
         public void SyntaxErrorsGiveTheLineAndWhatWasExpected()
         {
             var e = Assert.ThrowsAny<Exception>(() => AMSR_Parser.AMSR_Parser.Parse(TestFiles.Model("rule A B [1, 2];")));

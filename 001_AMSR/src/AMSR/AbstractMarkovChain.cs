@@ -156,8 +156,8 @@ namespace AMSR
                 AMSR.multiset that = ym;
                 if (this.elements.Length == that.elements.Length)
                 {
-                    // Equal only when lengths match and every count is the same; GetHashCode is
-                    // not overridden here, so equal multisets may hash differently.
+                    // Equal only when lengths match and every count is the same; GetHashCode below
+                    // hashes the counts, so equal multisets hash alike.
                     return ArrayModule.fold2<bool, int, int>(new Analysis.MdpSetOperations.EqualityFold(), true, this.elements, that.elements);
                 }
                 else
@@ -165,6 +165,14 @@ namespace AMSR
             }
             else
                 return false;
+        }
+
+        public override int GetHashCode()
+        {
+            int hash = this.elements.Length;
+            for (int i = 0; i < this.elements.Length; i++)
+                hash = hash * 31 + this.elements[i];
+            return hash;
         }
 
         int IComparable.CompareTo(object y)
@@ -293,9 +301,8 @@ namespace AMSR
 
         public override int GetHashCode()
         {
-            // Identity hash while Equals compares bounds, so two equal intervals can land in
-            // different hash buckets.
-            return base.GetHashCode();
+            // Hashes the bounds that Equals compares, so equal intervals hash alike.
+            return this.lowerBound.GetHashCode() * 31 + this.upperBound.GetHashCode();
         }
 
         override public bool Equals(object y)
@@ -389,11 +396,13 @@ namespace AMSR
                 return some-1;
             else
             {
-                // The new symbol takes slot Count before insertion; the inverse entry is then
-                // written after Add, so it records Count after insertion, which is slot plus one.
-                this.table.Add(this.table.Count, elem);
-                this.inverse_table.Add(elem, this.table.Count);
-                return this.table.Count - 1;
+                // The new symbol takes the first free slot, one a removed symbol may have left;
+                // the inverse entry records slot plus one.
+                int slot = 0;
+                while (this.table.ContainsKey(slot)) slot++;
+                this.table.Add(slot, elem);
+                this.inverse_table.Add(elem, slot + 1);
+                return slot;
             }
         }
 

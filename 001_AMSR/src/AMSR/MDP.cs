@@ -88,6 +88,11 @@ namespace AMSR
             return p2 != null && this.TargetState == p2.TargetState && object.Equals(this.alternatives, p2.alternatives);
         }
 
+        public override int GetHashCode()
+        {
+            return stateIndex;
+        }
+
         int IComparable.CompareTo(object y)
         {
             var p2 = y as mdp_transition;
@@ -119,6 +124,12 @@ namespace AMSR
             // Probabilities within 1e-11 of each other count as equal, so tiny rounding
             // differences between otherwise identical alternatives collapse into one.
             return p2 != null && (Math.Abs(this.prob - p2.prob) <= 0.00000000001) && this.TargetIndex == p2.TargetIndex;
+        }
+
+        public override int GetHashCode()
+        {
+            // Only the target: probabilities within 1e-11 are equal, so they can't be hashed.
+            return stateIndex;
         }
 
         int IComparable.CompareTo(object y)

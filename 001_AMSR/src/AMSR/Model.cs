@@ -130,7 +130,7 @@ namespace AMSR
             renderer.CalculateLayout();
             // The layout size is truncated to int for the bitmap. A layout below one unit in
             // either dimension gives a zero size, which Bitmap rejects.
-            Bitmap bitmap = new Bitmap((int)graph.Width, (int)graph.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            using Bitmap bitmap = new Bitmap((int)graph.Width, (int)graph.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             renderer.Render(bitmap);
             // A relative outFileName resolves against the current directory.
             bitmap.Save(outFileName);

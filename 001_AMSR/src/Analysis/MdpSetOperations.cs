@@ -283,7 +283,7 @@ namespace Analysis
       public override double Invoke(double acc, Tuple<AMSR.multiset, AMSR.interval, AMSR.multiset> el)
       {
         AMSR.interval item = el.Item2;
-        return acc + item.upperBound;
+        return acc + item.lowerBound;
       }
     }
 
