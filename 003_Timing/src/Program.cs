@@ -10,7 +10,7 @@ public static partial class Program
         List<Double> list;
         try
         {
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.FileName = command;
             p.StartInfo.Arguments = par;
             p.StartInfo.UseShellExecute = false;
@@ -19,6 +19,7 @@ public static partial class Program
 
             Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("Process :" + p.StartInfo.FileName);
 
+            File.Delete(filename + "_" + "results.txt");
             p.Start();
             // Standard output is drained to the end before WaitForExit. If the child fills the
             // redirected pipe while nobody reads it, it blocks, and waiting first would hang both
@@ -27,9 +28,9 @@ public static partial class Program
             p.WaitForExit();
 
             // The results path is built as filename + "_results.txt", so callers pass the base
-            // name without an extension. For "model", the file read is "model_results.txt". The
-            // parser reads whatever file is there, so a stale file from an earlier run is parsed
-            // if the checker writes none.
+            // name without an extension. For "model", the file read is "model_results.txt". A
+            // file from an earlier run is deleted before the start, so a checker that writes none
+            // gives an empty list.
             String filepath = filename + "_" + "results.txt";
             list = AMSR.Prism_Parser.Prism_Parser.Parse(filepath);
         }
@@ -60,7 +61,7 @@ public static partial class Program
         List<Double> list;
         try
         {
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.FileName = "sh";
             p.StartInfo.Arguments = "prism " + par;
             p.StartInfo.UseShellExecute = false;
@@ -69,6 +70,7 @@ public static partial class Program
 
             Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("Process :" + p.StartInfo.FileName);
 
+            File.Delete(s + "_results.txt");
             p.Start();
             // Read stdout fully before waiting. With a redirected stream, waiting first can
             // deadlock once the child's output buffer fills.
@@ -92,7 +94,7 @@ public static partial class Program
         List<Double> list;
         try
         {
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.FileName = "prism.bat";
             p.StartInfo.Arguments = par;
             p.StartInfo.UseShellExecute = false;
@@ -101,6 +103,7 @@ public static partial class Program
 
             Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("Process :" + p.StartInfo.FileName);
 
+            File.Delete(s + "_results.txt");
             p.Start();
             // Drain stdout before waiting, so a child that writes a lot cannot block on a full
             // pipe while this process waits for it to exit.
@@ -124,7 +127,7 @@ public static partial class Program
         List<Double> list;
         try
         {
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.FileName = "sh";
             p.StartInfo.Arguments = "prism " + par;
             p.StartInfo.UseShellExecute = false;
@@ -133,6 +136,7 @@ public static partial class Program
 
             Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("Process :" + p.StartInfo.FileName);
 
+            File.Delete(s + "_results.txt");
             p.Start();
             string output = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
@@ -169,7 +173,7 @@ public static partial class Program
         try
         {
 
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.FileName = "prism.bat";
             p.StartInfo.Arguments = par;
             p.StartInfo.UseShellExecute = false;
@@ -178,6 +182,7 @@ public static partial class Program
 
             Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("Process :" + p.StartInfo.FileName);
 
+            File.Delete(s + "_results.txt");
             p.Start();
             // Drain stdout before waiting, so a chatty child cannot stall on a full pipe and
             // deadlock the wait.
