@@ -15,7 +15,7 @@ namespace AMSR.Tests
         private static (int, double)[][] Choices(MarkovDecisionProcess mdp, params int[] counts)
         {
             int i = Array.FindIndex(SetModule.to_array(mdp.multisetsS), s => s.Elements.SequenceEqual(counts));
-            return mdp.transitions.Where(t => t.TargetState == i)
+            return mdp.transitions.Where(t => t.SourceState == i)
                 .Select(t => t.alternatives.Select(a => (a.TargetIndex, Math.Round(a.prob, 10))).OrderBy(a => a).ToArray()).ToArray();
         }
 
@@ -33,7 +33,7 @@ namespace AMSR.Tests
             Assert.Equal(5, choices.Length);
             Assert.Equal(expected.Select(c => string.Join(" ", c)).OrderBy(c => c), choices.Select(c => string.Join(" ", c)).OrderBy(c => c));
             foreach (int dead in new[] { x, y, z })
-                Assert.Equal(new[] { (dead, 1.0) }, Assert.Single(mdp.transitions, t => t.TargetState == dead).alternatives.Select(a => (a.TargetIndex, a.prob)));
+                Assert.Equal(new[] { (dead, 1.0) }, Assert.Single(mdp.transitions, t => t.SourceState == dead).alternatives.Select(a => (a.TargetIndex, a.prob)));
             Assert.Equal(Enumerable.Range(0, 4), mdp.S);
         }
 

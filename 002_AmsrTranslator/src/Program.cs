@@ -190,7 +190,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == indexedStates[Index];
+      return tr.SourceState == indexedStates[Index];
     }
   }
   /// <summary>
@@ -243,7 +243,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == this.ExpectedState;
+      return tr.SourceState == this.ExpectedState;
     }
   }
   /// <summary>
@@ -279,7 +279,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == indexedS[Index];
+      return tr.SourceState == indexedS[Index];
     }
   }
   /// <summary>
@@ -298,7 +298,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == indexedStates[i];
+      return tr.SourceState == indexedStates[i];
     }
   }
   /// <summary>
@@ -350,7 +350,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == this.ExpectedState;
+      return tr.SourceState == this.ExpectedState;
     }
   }
   /// <summary>
@@ -383,7 +383,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == indexedS[Index];
+      return tr.SourceState == indexedS[Index];
     }
   }
   /// <summary>
@@ -546,7 +546,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == indexedStates[Index];
+      return tr.SourceState == indexedStates[Index];
     }
   }
   /// <summary>
@@ -595,7 +595,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == this.ExpectedState;
+      return tr.SourceState == this.ExpectedState;
     }
   }
   /// <summary>
@@ -625,7 +625,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == indexedS[Index];
+      return tr.SourceState == indexedS[Index];
     }
   }
   internal partial class CommandLineAction : FastFunc<Unit, Unit>
@@ -649,7 +649,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == indexedStates[Index];
+      return tr.SourceState == indexedStates[Index];
     }
   }
   /// <summary>
@@ -698,7 +698,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == this.ExpectedState;
+      return tr.SourceState == this.ExpectedState;
     }
   }
   /// <summary>
@@ -728,7 +728,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == indexedS[Index];
+      return tr.SourceState == indexedS[Index];
     }
   }
   /// <summary>
@@ -883,7 +883,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == indexedStates[Index];
+      return tr.SourceState == indexedStates[Index];
     }
   }
   [System.Serializable]
@@ -929,7 +929,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == this.ExpectedState;
+      return tr.SourceState == this.ExpectedState;
     }
   }
   /// <summary>
@@ -962,7 +962,7 @@ public static partial class Program
     }
     public override bool Invoke(mdp_transition tr)
     {
-      return tr.TargetState == indexedS[Index];
+      return tr.SourceState == indexedS[Index];
     }
   }
 }

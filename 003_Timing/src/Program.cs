@@ -347,7 +347,7 @@ public static partial class Program
         public override bool Invoke(AMSR.mdp_transition tr)
         {
 
-            return tr.TargetState == StateId;
+            return tr.SourceState == StateId;
         }
     }
 
@@ -385,7 +385,7 @@ public static partial class Program
 
             // Position must be within indexedS, or an IndexOutOfRangeException is thrown for each
             // transition tested.
-            return tr.TargetState == indexedS[Position];
+            return tr.SourceState == indexedS[Position];
         }
     }
 
@@ -502,7 +502,7 @@ public static partial class Program
         {
 
 
-            return tr.TargetState == StateId;
+            return tr.SourceState == StateId;
         }
     }
 
@@ -537,7 +537,7 @@ public static partial class Program
         {
 
 
-            return tr.TargetState == indexedS[Position];
+            return tr.SourceState == indexedS[Position];
         }
     }
 
@@ -639,7 +639,7 @@ public static partial class Program
         {
 
 
-            return tr.TargetState == StateId;
+            return tr.SourceState == StateId;
         }
     }
 
@@ -674,7 +674,7 @@ public static partial class Program
         {
 
 
-            return tr.TargetState == indexedS[Position];
+            return tr.SourceState == indexedS[Position];
         }
     }
 

@@ -75,17 +75,17 @@ namespace AMSR
         }
 
         public string label { get { return labelText; } }
-        public int TargetState { get { return stateIndex; } }
+        public int SourceState { get { return stateIndex; } }
         public Set<mdp_alternative> alternatives { get { return alternativeSet; } }
 
         /// <summary>
-        /// The label plays no part in equality. Two transitions with the same target and
+        /// The label plays no part in equality. Two transitions with the same source and
         /// alternatives are equal whatever their labels.
         /// </summary>
         public override bool Equals(object y)
         {
             var p2 = y as mdp_transition;
-            return p2 != null && this.TargetState == p2.TargetState && object.Equals(this.alternatives, p2.alternatives);
+            return p2 != null && this.SourceState == p2.SourceState && object.Equals(this.alternatives, p2.alternatives);
         }
 
         public override int GetHashCode()
@@ -99,7 +99,7 @@ namespace AMSR
             if (p2 == null)
                 return -1;
             // This matches Equals, so F# sets treat label-only differences as duplicates.
-            return (this.TargetState == p2.TargetState && object.Equals(this.alternatives, p2.alternatives)) ? 0 : 1;
+            return (this.SourceState == p2.SourceState && object.Equals(this.alternatives, p2.alternatives)) ? 0 : 1;
         }
     }
 

@@ -42,7 +42,7 @@ namespace AMSR
             sb.Append("\n");
             foreach (int k in S)
             {
-                foreach (mdp_transition tr in SetModule.filter(new MdpSetOperations.TransitionTargetEquals(k), transitions))
+                foreach (mdp_transition tr in SetModule.filter(new MdpSetOperations.TransitionSourceEquals(k), transitions))
                 {
                     StringBuilder updates = new StringBuilder();
                     foreach (mdp_alternative alt in tr.alternatives)

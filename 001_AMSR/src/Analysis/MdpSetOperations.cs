@@ -78,9 +78,9 @@ namespace Analysis
       {2.4857408913875355E-05, 1.0514237858172197, -3.4568709722201625, 4.512277094668948, -2.9828522532357664, 1.056397115771267, -0.19542877319164587, 0.01709705434044412, -0.0005719261174043057, 4.633994733599057E-06, -2.7199490848860772E-09
       };
 
-    internal class TransitionTargetMatcher : FastFunc<AMSR.mdp_transition, bool>
+    internal class TransitionSourceMatcher : FastFunc<AMSR.mdp_transition, bool>
     {
-      internal TransitionTargetMatcher(int[] indexedStates, int stateIndex)
+      internal TransitionSourceMatcher(int[] indexedStates, int stateIndex)
       {
         this.indexedStates = indexedStates;
         this.stateIndex = stateIndex;
@@ -1393,9 +1393,9 @@ namespace Analysis
       public int current;
     }
 
-    internal class TransitionTargetMatcherB : FastFunc<AMSR.mdp_transition, bool>
+    internal class TransitionSourceMatcherB : FastFunc<AMSR.mdp_transition, bool>
     {
-      internal TransitionTargetMatcherB(int[] indexedStates, int i)
+      internal TransitionSourceMatcherB(int[] indexedStates, int i)
       {
         this.indexedStates = indexedStates;
         this.i = i;
@@ -1413,16 +1413,16 @@ namespace Analysis
     }
 
     [System.Serializable]
-    internal class TransitionTargetEquals : FastFunc<AMSR.mdp_transition, bool>
+    internal class TransitionSourceEquals : FastFunc<AMSR.mdp_transition, bool>
     {
-      internal TransitionTargetEquals(int stateIndex)
+      internal TransitionSourceEquals(int stateIndex)
       {
         this.stateIndex = stateIndex;
       }
 
       public override bool Invoke(AMSR.mdp_transition tr)
       {
-        // Compares the transition's target index with a fixed value captured at construction.
+        // Compares the transition's source index with a fixed value captured at construction.
         return tr.stateIndex == stateIndex;
       }
 
@@ -1466,9 +1466,9 @@ namespace Analysis
     }
 
     [System.Serializable]
-    internal class TransitionTargetEqualsB : FastFunc<AMSR.mdp_transition, bool>
+    internal class TransitionSourceEqualsB : FastFunc<AMSR.mdp_transition, bool>
     {
-      internal TransitionTargetEqualsB(int stateIndex)
+      internal TransitionSourceEqualsB(int stateIndex)
       {
         this.stateIndex = stateIndex;
       }
@@ -1482,9 +1482,9 @@ namespace Analysis
     }
 
     [System.Serializable]
-    internal class TransitionTargetEqualsC : FastFunc<AMSR.mdp_transition, bool>
+    internal class TransitionSourceEqualsC : FastFunc<AMSR.mdp_transition, bool>
     {
-      internal TransitionTargetEqualsC(int stateIndex)
+      internal TransitionSourceEqualsC(int stateIndex)
       {
         this.stateIndex = stateIndex;
       }
