@@ -465,7 +465,7 @@ namespace AMSR
         {
             get
             {
-                return Analysis.MdpSetOperations.DefaultScale;
+                return Analysis.MdpSetOperations.LanczosTermCount;
             }
         }
 

@@ -166,7 +166,7 @@ namespace AMSR
         /// </summary>
         public interval getRate(multiset s1, multiset s2)
         {
-            return SetModule.fold<interval, Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.IntervalUpperSumB(), new interval(0d, 0d),
+            return SetModule.fold<interval, Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.RateSumFold(), new interval(0d, 0d),
                 SetModule.filter<Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.MultisetPairMatcherB(s1, s2), transitionRelation.Transitions));
         }
 
@@ -176,7 +176,7 @@ namespace AMSR
         /// </summary>
         public interval getExitRate(multiset s1)
         {
-            return SetModule.fold<interval, Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.IntervalLowerSumB(), new interval(0d, 0d),
+            return SetModule.fold<interval, Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.ExitRateSumFold(), new interval(0d, 0d),
                 SetModule.filter<Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.FirstMultisetMatcherD(s1), transitionRelation.Transitions));
         }
     }
@@ -226,13 +226,13 @@ namespace AMSR
         /// </summary>
         public interval getRate(multiset s1, multiset s2)
         {
-            return SetModule.fold<interval, Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.IntervalLowerSumC(), new interval(0d, 0d),
+            return SetModule.fold<interval, Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.RelationRateSumFold(), new interval(0d, 0d),
                 SetModule.filter<Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.MultisetPairMatcherD(s1, s2), Transitions));
         }
 
         public interval getExitRate(multiset s1)
         {
-            return SetModule.fold<interval, Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.IntervalUpperSumC(), new interval(0d, 0d),
+            return SetModule.fold<interval, Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.RelationExitRateSumFold(), new interval(0d, 0d),
                 SetModule.filter<Tuple<multiset, int, interval, multiset>>(new MdpSetOperations.FirstMultisetMatcherG(s1), Transitions));
         }
     }

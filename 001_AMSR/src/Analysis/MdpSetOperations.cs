@@ -63,14 +63,14 @@ namespace Analysis
     /// </summary>
     internal static int MaxCountAtIndex(AMSR.MarkovDecisionProcess x, int i)
     {
-      return SetModule.fold<int, AMSR.multiset>(new MaxCountAtStateFold(i), 0, x.multisetsS);
+      return SetModule.fold<int, AMSR.multiset>(new MaxCountAtIndexFold(i), 0, x.multisetsS);
     }
 
     internal static readonly double Pi = 3.1415926535897931;
 
     internal static readonly double E = 2.7182818284590451;
 
-    internal static readonly int DefaultScale = 10;
+    internal static readonly int LanczosTermCount = 10;
 
     internal static readonly double GammaShift = 10.900511;
 
@@ -382,9 +382,9 @@ namespace Analysis
     }
 
     [System.Serializable]
-    internal class FourthItemMultisetMatcher : FastFunc<Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset>, bool>
+    internal class FirstItemMultisetFilter : FastFunc<Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset>, bool>
     {
-      internal FourthItemMultisetMatcher(AMSR.multiset s1)
+      internal FirstItemMultisetFilter(AMSR.multiset s1)
       {
         this.s1 = s1;
       }
@@ -1568,23 +1568,23 @@ namespace Analysis
     }
 
     [System.Serializable]
-    internal class MaxCountAtStateFold : OptimizedClosures.FastFunc2<int, AMSR.multiset, int>
+    internal class MaxCountAtIndexFold : OptimizedClosures.FastFunc2<int, AMSR.multiset, int>
     {
-      internal MaxCountAtStateFold(int stateIndex)
+      internal MaxCountAtIndexFold(int speciesIndex)
       {
-        this.stateIndex = stateIndex;
+        this.speciesIndex = speciesIndex;
       }
 
       /// <summary>
-      /// Keeps the running maximum. For counts 2, 5, 3 at stateIndex, starting from 0, the result
+      /// Keeps the running maximum. For counts 2, 5, 3 at speciesIndex, starting from 0, the result
       /// is 0→2→5→5.
       /// </summary>
       public override int Invoke(int acc, AMSR.multiset el)
       {
         int result;
-        if (el.elements[stateIndex] > acc)
+        if (el.elements[speciesIndex] > acc)
         {
-          result = el.elements[stateIndex];
+          result = el.elements[speciesIndex];
         }
         else
         {
@@ -1594,7 +1594,7 @@ namespace Analysis
         return result;
       }
 
-      public int stateIndex;
+      public int speciesIndex;
     }
 
     [System.Serializable]
@@ -2412,9 +2412,9 @@ namespace Analysis
     }
 
     [System.Serializable]
-    internal class IntervalLowerSumB : OptimizedClosures.FastFunc2<AMSR.interval, Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset>, AMSR.interval>
+    internal class ExitRateSumFold : OptimizedClosures.FastFunc2<AMSR.interval, Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset>, AMSR.interval>
     {
-      internal IntervalLowerSumB()
+      internal ExitRateSumFold()
       {
       }
 
@@ -2459,9 +2459,9 @@ namespace Analysis
     }
 
     [System.Serializable]
-    internal class IntervalUpperSumB : OptimizedClosures.FastFunc2<AMSR.interval, Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset>, AMSR.interval>
+    internal class RateSumFold : OptimizedClosures.FastFunc2<AMSR.interval, Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset>, AMSR.interval>
     {
-      internal IntervalUpperSumB()
+      internal RateSumFold()
       {
       }
 
@@ -2599,9 +2599,9 @@ namespace Analysis
     }
 
     [System.Serializable]
-    internal class IntervalUpperSumC : OptimizedClosures.FastFunc2<AMSR.interval, Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset>, AMSR.interval>
+    internal class RelationExitRateSumFold : OptimizedClosures.FastFunc2<AMSR.interval, Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset>, AMSR.interval>
     {
-      internal IntervalUpperSumC()
+      internal RelationExitRateSumFold()
       {
       }
 
@@ -2646,9 +2646,9 @@ namespace Analysis
     }
 
     [System.Serializable]
-    internal class IntervalLowerSumC : OptimizedClosures.FastFunc2<AMSR.interval, Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset>, AMSR.interval>
+    internal class RelationRateSumFold : OptimizedClosures.FastFunc2<AMSR.interval, Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset>, AMSR.interval>
     {
-      internal IntervalLowerSumC()
+      internal RelationRateSumFold()
       {
       }
 
