@@ -9,7 +9,7 @@ public static partial class Program
   {
     public override Unit Invoke(Unit unitVar)
     {
-      Program.translate_to_prism_language(args[1], 10000);
+      Program.translate_to_prism_language(args[1], AMSR.Model.default_state_space_limit);
       return null;
     }
   }

@@ -464,7 +464,7 @@ public static partial class Program
       string prefix = filename.Substring(0, filename.LastIndexOf("."));
       AMSR.Model m = AMSR.AMSR_Parser.AMSR_Parser.Parse(filename);
       // The default cap used whenever no limit argument is given.
-      m.state_space_limit = 10000;
+      m.state_space_limit = AMSR.Model.default_state_space_limit;
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline((("Model in " + filename) + " parsed."));
       LabelledTransitionSystem lts = m.toLTS();
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("LTS computed.");
@@ -809,7 +809,7 @@ public static partial class Program
       int num = filename.LastIndexOf(".");
       string prefix = filename.Substring(0, num);
       Model m = AMSR.AMSR_Parser.AMSR_Parser.Parse(filename);
-      m.state_space_limit = 10000;
+      m.state_space_limit = AMSR.Model.default_state_space_limit;
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline((("Model in " + filename) + " parsed."));
       LabelledTransitionSystem lts = m.toLTS();
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("LTS computed.");

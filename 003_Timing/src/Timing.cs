@@ -13,7 +13,7 @@ public static partial class Program
     internal static void translate_and_check(string[] args)
     {
         string filename = args[1];
-        int limit = args.Length > 2 ? int.Parse(args[2]) : 10000;
+        int limit = args.Length > 2 ? int.Parse(args[2]) : AMSR.Model.default_state_space_limit;
         string prefix = filename.Substring(0, filename.LastIndexOf("."));
         AMSR.Model m = AMSR.AMSR_Parser.AMSR_Parser.Parse(filename);
         m.state_space_limit = limit;

@@ -436,10 +436,9 @@ namespace AMSR
             {
                 sum = sum + Gamma_dk[i] / (z + (i - 1));
             }
-            // Log of the Lanczos-style sum plus the scaling terms; uses 10.900511 inline rather
-            // than the Gamma_r property, and expects z above 0.5 so the logarithm's argument stays
-            // positive.
-            return Math.Log(sum) + Math.Log(2) + 0.5 * Math.Log(Math.E / Math.PI) + (z - 0.5) * Math.Log((z - 0.5 + 10.900511) / Math.E);
+            // Log of the Lanczos-style sum plus the scaling terms; expects z above 0.5 so the
+            // logarithm's argument stays positive.
+            return Math.Log(sum) + Math.Log(2) + 0.5 * Math.Log(Math.E / Math.PI) + (z - 0.5) * Math.Log((z - 0.5 + Gamma_r) / Math.E);
         }
 
         [CompilationMapping(SourceConstructFlags.Value)]

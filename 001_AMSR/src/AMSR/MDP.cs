@@ -123,7 +123,7 @@ namespace AMSR
             var p2 = y as mdp_alternative;
             // Probabilities within 1e-11 of each other count as equal, so tiny rounding
             // differences between otherwise identical alternatives collapse into one.
-            return p2 != null && (Math.Abs(this.prob - p2.prob) <= 0.00000000001) && this.TargetIndex == p2.TargetIndex;
+            return p2 != null && (Math.Abs(this.prob - p2.prob) <= Analysis.MdpSetOperations.Epsilon) && this.TargetIndex == p2.TargetIndex;
         }
 
         public override int GetHashCode()
@@ -137,7 +137,7 @@ namespace AMSR
             var p2 = y as mdp_alternative;
             if (p2 == null)
                 return -1;
-            return (Math.Abs(this.prob - p2.prob) <= 0.00000000001 && this.TargetIndex == p2.TargetIndex) ? 0 : 1;
+            return (Math.Abs(this.prob - p2.prob) <= Analysis.MdpSetOperations.Epsilon && this.TargetIndex == p2.TargetIndex) ? 0 : 1;
         }
     }
 }
