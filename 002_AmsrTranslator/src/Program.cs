@@ -59,7 +59,7 @@ public static partial class Program
     }
     // The query text is complete before either file is opened, so a bad property cannot leave a
     // half-written .pctl.
-    s = ((object)contents).ToString();
+    s = contents.ToString();
     AMSR.MarkovDecisionProcess mdp = new AMSR.MarkovDecisionProcess(delimitedIMC);
     // write the model
     string filenamepm = (prefix + ".pm");
@@ -94,7 +94,6 @@ public static partial class Program
     // The match on "-u" is exact and case-sensitive, and the flag may appear anywhere. The file
     // and the limit are still read from indexes 1 and 2, so the flag has to come after them.
     bool unique = Microsoft.FSharp.Collections.SeqModule.exists<string>(new Program.UniqueFlagMatcher(), commandLineArguments);
-    FastFunc<Unit, Unit> match_res;
     if (unique)
     {
       // Subtracting 3 discounts the program path, the file and the flag. Case 1 then means one
@@ -102,12 +101,10 @@ public static partial class Program
       switch (commandLineArguments.Length - 3)
       {
       case 0:
-        match_res = new Program.UniqueDefaultTranslation(commandLineArguments);
-        match_res.Invoke(null);
+        new Program.UniqueDefaultTranslation(commandLineArguments).Invoke(null);
         break;
       case 1:
-        match_res = new Program.UniqueLimitedTranslation(commandLineArguments);
-        match_res.Invoke(null);
+        new Program.UniqueLimitedTranslation(commandLineArguments).Invoke(null);
         break;
       default:
         Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("Usage : AMSR-translator.exe <input_file_path> [<state_space_limit>] [-u]");
@@ -122,12 +119,10 @@ public static partial class Program
       switch (commandLineArguments.Length - 2)
       {
       case 0:
-        match_res = new Program.CommandLineAction(commandLineArguments);
-        match_res.Invoke(null);
+        new Program.CommandLineAction(commandLineArguments).Invoke(null);
         break;
       case 1:
-        match_res = new Program.CommandLineLimitedAction(commandLineArguments);
-        match_res.Invoke(null);
+        new Program.CommandLineLimitedAction(commandLineArguments).Invoke(null);
         break;
       default:
         Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("Usage : AMSR-translator.exe <input_file_path> [<state_space_limit>] [-u]");
@@ -225,8 +220,7 @@ public static partial class Program
     }
     public override bool Invoke(Microsoft.FSharp.Core.Tuple<multiset, int, interval, multiset> tuple)
     {
-      Microsoft.FSharp.Core.Tuple<multiset, int, interval, multiset> _arg3 = tuple;
-      return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<multiset>(_arg3.Item1, this.Reference);
+      return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<multiset>(tuple.Item1, this.Reference);
     }
   }
   /// <summary>
@@ -332,8 +326,7 @@ public static partial class Program
     }
     public override bool Invoke(Microsoft.FSharp.Core.Tuple<multiset, int, interval, multiset> tuple)
     {
-      Microsoft.FSharp.Core.Tuple<multiset, int, interval, multiset> _arg3 = tuple;
-      return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<multiset>(_arg3.Item1, this.Reference);
+      return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<multiset>(tuple.Item1, this.Reference);
     }
   }
   /// <summary>
@@ -429,7 +422,7 @@ public static partial class Program
         contents.Append(((" ( " + prop.decl_string) + " ) "));
         contents.Append("]\n");
       }
-      s = ((object)contents).ToString();
+      s = contents.ToString();
       AMSR.MarkovDecisionProcess mdp = new AMSR.MarkovDecisionProcess(delimitedIMC);
       // write the model
       string filenamepm = (prefix + ".pm");
@@ -488,7 +481,7 @@ public static partial class Program
         contents.Append(((" ( " + prop.decl_string) + " ) "));
         contents.Append("]\n");
       }
-      s = ((object)contents).ToString();
+      s = contents.ToString();
       AMSR.MarkovDecisionProcess mdp = new AMSR.MarkovDecisionProcess(delimitedIMC);
       // write the model
       string filenamepm = (prefix + ".pm");
@@ -580,8 +573,7 @@ public static partial class Program
     }
     public override bool Invoke(Microsoft.FSharp.Core.Tuple<multiset, int, interval, multiset> tuple)
     {
-      Microsoft.FSharp.Core.Tuple<multiset, int, interval, multiset> _arg3 = tuple;
-      return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<multiset>(_arg3.Item1, this.Reference);
+      return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<multiset>(tuple.Item1, this.Reference);
     }
   }
   [System.Serializable]
@@ -683,8 +675,7 @@ public static partial class Program
     }
     public override bool Invoke(Microsoft.FSharp.Core.Tuple<multiset, int, interval, multiset> tuple)
     {
-      Microsoft.FSharp.Core.Tuple<multiset, int, interval, multiset> _arg3 = tuple;
-      return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<multiset>(_arg3.Item1, this.Reference);
+      return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<multiset>(tuple.Item1, this.Reference);
     }
   }
   [System.Serializable]
@@ -771,7 +762,7 @@ public static partial class Program
         contents.Append(((" ( " + prop.decl_string) + " ) "));
         contents.Append("]\n");
       }
-      s = ((object)contents).ToString();
+      s = contents.ToString();
       AMSR.MarkovDecisionProcess mdp = new AMSR.MarkovDecisionProcess(delimitedIMC);
       // write the model
       string filenamepm = (prefix + ".pm");
@@ -805,9 +796,8 @@ public static partial class Program
     public override Unit Invoke(Unit unitVar)
     {
       string filename = args[1];
-      // If there is no dot, num is -1 and the Substring below throws.
-      int num = filename.LastIndexOf(".");
-      string prefix = filename.Substring(0, num);
+      // If there is no dot, LastIndexOf gives -1 and Substring throws.
+      string prefix = filename.Substring(0, filename.LastIndexOf("."));
       Model m = AMSR.AMSR_Parser.AMSR_Parser.Parse(filename);
       m.state_space_limit = AMSR.Model.default_state_space_limit;
       Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline((("Model in " + filename) + " parsed."));
@@ -832,7 +822,7 @@ public static partial class Program
         contents.Append(((" ( " + prop.decl_string) + " ) "));
         contents.Append("]\n");
       }
-      s = ((object)contents).ToString();
+      s = contents.ToString();
       AMSR.MarkovDecisionProcess mdp = new AMSR.MarkovDecisionProcess(delimitedIMC);
       // write the model
       string filenamepm = (prefix + ".pm");
@@ -853,8 +843,8 @@ public static partial class Program
     }
   }
   /// <summary>
-  /// True only for the exact, case-sensitive string "-u". RunTimer uses this check to choose a
-  /// branch.
+  /// True only for the exact, case-sensitive string "-u". RunTranslation uses this check to choose
+  /// a branch.
   /// </summary>
   [System.Serializable]
   internal class UniqueFlagMatcher : FastFunc<string, bool>
@@ -914,8 +904,7 @@ public static partial class Program
     }
     public override bool Invoke(Microsoft.FSharp.Core.Tuple<multiset, int, interval, multiset> tuple)
     {
-      Microsoft.FSharp.Core.Tuple<multiset, int, interval, multiset> _arg3 = tuple;
-      return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<multiset>(_arg3.Item1, this.Reference);
+      return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<multiset>(tuple.Item1, this.Reference);
     }
   }
   [System.Serializable]

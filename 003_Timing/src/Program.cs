@@ -167,7 +167,7 @@ public static partial class Program
         // Arguments separately below.
         String command = "prism.bat" + " " + par;
 
-        Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline(command.ToString());
+        Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline(command);
 
         List<Double> list;
         try
@@ -208,8 +208,7 @@ public static partial class Program
         {
             case 0:
             case 1:
-                Microsoft.FSharp.Core.FastFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> launcher = new Program.ArgsLauncher(args);
-                launcher.Invoke(null);
+                new Program.ArgsLauncher(args).Invoke(null);
                 break;
             default :
                 Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("Usage : AMSR-translator.exe <input_file_path> ");
@@ -405,10 +404,7 @@ public static partial class Program
 
         public override StreamWriter Invoke(string filename)
         {
-            var file = new FileInfo(filename);
-
-            var stream = file.CreateText();
-            return stream;
+            return new FileInfo(filename).CreateText();
         }
     }
 
@@ -693,8 +689,8 @@ public static partial class Program
 
         public override Microsoft.FSharp.Collections.Set<int> Invoke(AMSR.property p)
         {
-            Microsoft.FSharp.Core.FastFunc<int, bool> map = new Program.PropertyRelationTest(p);
-            var filter = new Program.MultisetPredicate(p, map);
+            Microsoft.FSharp.Core.FastFunc<int, bool> relationTest = new Program.PropertyRelationTest(p);
+            var filter = new Program.MultisetPredicate(p, relationTest);
 
             // This keeps the states of the delimited chain whose count for the property's id meets
             // the relation, then maps each to its position in indexedStateSpace. The result is a
@@ -839,8 +835,7 @@ namespace Timing
                 {
                     case 0:
                     case 1:
-                        Microsoft.FSharp.Core.FastFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> runner = new Program.ArgsRunner(args);
-                        runner.Invoke(null);
+                        new Program.ArgsRunner(args).Invoke(null);
                         break;
                     default :
                         Microsoft.FSharp.Compatibility.OCaml.Pervasives.print_endline("Usage : AMSR-translator.exe <input_file_path> ");

@@ -103,39 +103,6 @@ namespace Microsoft.FSharp.Core
     }
 
     [Serializable]
-    public class Tuple<A, B> : IComparable
-    {
-        public Tuple(A item1, B item2)
-        {
-            Item1 = item1;
-            Item2 = item2;
-        }
-
-        public A Item1 { get; }
-        public B Item2 { get; }
-
-        public override bool Equals(object obj)
-        {
-            var t = obj as Tuple<A, B>;
-            return t != null
-                && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(Item1, t.Item1)
-                && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(Item2, t.Item2);
-        }
-
-        public override int GetHashCode()
-        {
-            return 0;
-        }
-
-        public int CompareTo(object obj)
-        {
-            var t = (Tuple<A, B>)obj;
-            int c = LanguagePrimitives.HashCompare.GenericComparisonIntrinsic(Item1, t.Item1);
-            return c != 0 ? c : LanguagePrimitives.HashCompare.GenericComparisonIntrinsic(Item2, t.Item2);
-        }
-    }
-
-    [Serializable]
     public class Tuple<A, B, C> : IComparable
     {
         public Tuple(A item1, B item2, C item3)

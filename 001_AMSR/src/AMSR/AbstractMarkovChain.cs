@@ -150,10 +150,9 @@ namespace AMSR
 
         override public bool Equals(object y)
         {
-            AMSR.multiset ym = y as AMSR.multiset;
-            if (ym != null)
+            AMSR.multiset that = y as AMSR.multiset;
+            if (that != null)
             {
-                AMSR.multiset that = ym;
                 if (this.elements.Length == that.elements.Length)
                 {
                     // Equal only when lengths match and every count is the same; GetHashCode below
@@ -177,10 +176,9 @@ namespace AMSR
 
         int IComparable.CompareTo(object y)
         {
-            AMSR.multiset ym = y as AMSR.multiset;
-            if (ym != null)
+            AMSR.multiset that = y as AMSR.multiset;
+            if (that != null)
             {
-                AMSR.multiset that = ym;
                 // Orders by the structural comparison of the count arrays; a non-multiset argument
                 // always sorts as smaller (-1).
                 return LanguagePrimitives.HashCompare.GenericComparisonIntrinsic<int[]>(this.elements, that.elements);
@@ -307,10 +305,9 @@ namespace AMSR
 
         override public bool Equals(object y)
         {
-            AMSR.interval ym = y as AMSR.interval;
-            if (ym != null)
+            AMSR.interval that = y as AMSR.interval;
+            if (that != null)
             {
-                AMSR.interval that = ym;
                 if ((this.lowerBound == that.lowerBound))
                 {
                     return (this.upperBound == that.upperBound);
@@ -324,10 +321,9 @@ namespace AMSR
 
         int IComparable.CompareTo(object y)
         {
-            AMSR.interval ym = y as AMSR.interval;
-            if (ym != null)
+            AMSR.interval that = y as AMSR.interval;
+            if (that != null)
             {
-                AMSR.interval that = ym;
                 // Returns 1 for every unequal interval in either direction, so this is not a
                 // consistent ordering and sorting by it is unreliable.
                 if ((this.lowerBound == that.lowerBound))
@@ -362,9 +358,7 @@ namespace AMSR
         {
             // Looks up a slot by index; yields null (F# None) when no symbol is stored there, so
             // callers that take .Value must know the index exists.
-            Microsoft.FSharp.Core.Tuple<bool, T> tmp = new Microsoft.FSharp.Core.Tuple<bool, T>(this.table.TryGetValue(i, out T r), r);
-            T some = tmp.Item2;
-            if (tmp.Item1)
+            if (this.table.TryGetValue(i, out T some))
             {
                 return  new Option<T>(some);
             }
@@ -376,9 +370,7 @@ namespace AMSR
         {
             // The inverse table stores position plus one, so one is subtracted here; e.g. the
             // first symbol added is stored as 1 and returned as 0.
-            Microsoft.FSharp.Core.Tuple<bool, int> tmp = new Microsoft.FSharp.Core.Tuple<bool, int>(this.inverse_table.TryGetValue(i, out int r), r);
-            int some = tmp.Item2;
-            if (tmp.Item1)
+            if (this.inverse_table.TryGetValue(i, out int some))
             {
                 return  new Option<int>(some-1);
             }
@@ -390,9 +382,7 @@ namespace AMSR
         {
             // Adding a symbol already present returns its existing slot and changes neither table,
             // so repeated adds give the same index.
-            Microsoft.FSharp.Core.Tuple<bool, int> tmp = new Microsoft.FSharp.Core.Tuple<bool, int>(this.inverse_table.TryGetValue(elem, out int r), r);
-            int some = tmp.Item2;
-            if (tmp.Item1)
+            if (this.inverse_table.TryGetValue(elem, out int some))
                 return some-1;
             else
             {
@@ -408,9 +398,7 @@ namespace AMSR
 
         public void remove(T elem)
         {
-            Microsoft.FSharp.Core.Tuple<bool, int> tmp = new Microsoft.FSharp.Core.Tuple<bool, int>(this.inverse_table.TryGetValue(elem, out int r), r);
-            int some = tmp.Item2;
-            if (tmp.Item1)
+            if (this.inverse_table.TryGetValue(elem, out int some))
             {
                 _ = this.inverse_table.Remove(elem);
                 // The stored value is slot plus one, so the forward key is recovered by

@@ -232,19 +232,11 @@ namespace Analysis
           case AMSR.Relation.great:
             return a > property.value;
           case AMSR.Relation.GreaterOrEqual:
-          {
-            int b = property.value;
-            return a >= b;
-          }
-
+            return a >= property.value;
           case AMSR.Relation.equal:
             return a == property.value;
           case AMSR.Relation.LessOrEqual:
-          {
-            int b = property.value;
-            return a <= b;
-          }
-
+            return a <= property.value;
           case AMSR.Relation.less:
             return a < property.value;
           default:
@@ -266,10 +258,8 @@ namespace Analysis
 
       public override bool Invoke(Tuple<AMSR.multiset, AMSR.interval, AMSR.multiset> el)
       {
-        AMSR.multiset item = el.Item3;
-        AMSR.multiset item2 = el.Item1;
         // Keeps only transitions whose source and target states differ, which drops self-loops.
-        return !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item2, item);
+        return !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(el.Item1, el.Item3);
       }
     }
 
@@ -282,8 +272,7 @@ namespace Analysis
 
       public override double Invoke(double acc, Tuple<AMSR.multiset, AMSR.interval, AMSR.multiset> el)
       {
-        AMSR.interval item = el.Item2;
-        return acc + item.lowerBound;
+        return acc + el.Item2.lowerBound;
       }
     }
 
@@ -314,21 +303,9 @@ namespace Analysis
 
       public override bool Invoke(Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset> tuple)
       {
-        AMSR.multiset item = tuple.Item4;
-        AMSR.multiset item2 = tuple.Item1;
-        bool result;
         // Matches only when the first item equals firstState and the fourth item equals
         // secondState. Both comparisons are structural.
-        if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item2, firstState) && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item, secondState))
-        {
-          result = true;
-        }
-        else
-        {
-          result = false;
-        }
-
-        return result;
+        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item1, firstState) && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item4, secondState);
       }
 
       public AMSR.multiset firstState;
@@ -696,17 +673,7 @@ namespace Analysis
       /// </summary>
       public override bool Invoke(bool acc, int el1, int el2)
       {
-        bool result;
-        if (acc)
-        {
-          result = el1 <= el2;
-        }
-        else
-        {
-          result = false;
-        }
-
-        return result;
+        return acc && el1 <= el2;
       }
     }
 
@@ -803,21 +770,21 @@ namespace Analysis
       /// </summary>
       public override AMSR.multiset Invoke(AMSR.multiset acc_stato, AMSR.multiset s)
       {
-        int num = 0;
-        int num2 = this.state_size - 1;
-        if (num <= num2)
+        int i = 0;
+        int last = this.state_size - 1;
+        if (i <= last)
         {
           do
           {
             // Example: acc [1,4,0] merged with s [3,2,0] becomes [3,4,0].
-            if (s.elements[num] > acc_stato.elements[num])
+            if (s.elements[i] > acc_stato.elements[i])
             {
-              acc_stato.elements[num] = s.elements[num];
+              acc_stato.elements[i] = s.elements[i];
             }
 
-            num++;
+            i++;
           }
-          while (num != num2 + 1);
+          while (i != last + 1);
         }
 
         return acc_stato;
@@ -1070,17 +1037,7 @@ namespace Analysis
       /// </summary>
       public override bool Invoke(bool acc, int el1, int el2)
       {
-        bool result;
-        if (acc)
-        {
-          result = el1 <= el2;
-        }
-        else
-        {
-          result = false;
-        }
-
-        return result;
+        return acc && el1 <= el2;
       }
     }
 
@@ -1581,17 +1538,7 @@ namespace Analysis
       /// </summary>
       public override int Invoke(int acc, AMSR.multiset el)
       {
-        int result;
-        if (el.elements[speciesIndex] > acc)
-        {
-          result = el.elements[speciesIndex];
-        }
-        else
-        {
-          result = acc;
-        }
-
-        return result;
+        return el.elements[speciesIndex] > acc ? el.elements[speciesIndex] : acc;
       }
 
       public int speciesIndex;
@@ -1703,12 +1650,9 @@ namespace Analysis
 
       public override bool Invoke(Tuple<int, AMSR.interval, int> tupledArg)
       {
-        int item = tupledArg.Item1;
-        AMSR.interval item2 = tupledArg.Item2;
-        int item3 = tupledArg.Item3;
         // Matches entries whose first index equals stateIndex, whatever the interval and target
         // are.
-        return item == stateIndex;
+        return tupledArg.Item1 == stateIndex;
       }
 
       public int stateIndex;
@@ -1810,17 +1754,10 @@ namespace Analysis
 
       public override bool Invoke(Tuple<int, AMSR.interval, int> el)
       {
-        IEqualityComparer fSharpEqualityComparer = LanguagePrimitives.FSharpEqualityComparer();
-        int item = el.Item1;
-        AMSR.interval item2 = el.Item2;
-        int item3 = el.Item3;
-        int item4 = this.reference.Item1;
-        AMSR.interval item5 = this.reference.Item2;
-        int item6 = this.reference.Item3;
         // True unless el equals reference in all three components, so filtering a set with it
         // removes exactly the reference tuple. The interval is compared with F# structural
         // equality.
-        return !(item == item4 ? LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(fSharpEqualityComparer, item2, item5) : false) || item3 != item6;
+        return !(el.Item1 == this.reference.Item1 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(LanguagePrimitives.FSharpEqualityComparer(), el.Item2, this.reference.Item2)) || el.Item3 != this.reference.Item3;
       }
 
       public Tuple<int, AMSR.interval, int> reference;
@@ -1835,10 +1772,9 @@ namespace Analysis
 
       public override double Invoke(double acc, Tuple<int, AMSR.interval, int> el)
       {
-        AMSR.interval item = el.Item2;
         // Adds the lower bound of each interval. For [0.1,0.4] and [0.2,0.5], starting from 0, the
         // result is 0.3.
-        return acc + item.lowerBound;
+        return acc + el.Item2.lowerBound;
       }
     }
 
@@ -1852,16 +1788,9 @@ namespace Analysis
 
       public override bool Invoke(Tuple<int, AMSR.interval, int> el)
       {
-        IEqualityComparer fSharpEqualityComparer = LanguagePrimitives.FSharpEqualityComparer();
-        int item = el.Item1;
-        AMSR.interval item2 = el.Item2;
-        int item3 = el.Item3;
-        int item4 = this.reference.Item1;
-        AMSR.interval item5 = this.reference.Item2;
-        int item6 = this.reference.Item3;
         // Same rule: only an element identical to reference in index, interval and target is
         // rejected.
-        return !(item == item4 ? LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(fSharpEqualityComparer, item2, item5) : false) || item3 != item6;
+        return !(el.Item1 == this.reference.Item1 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(LanguagePrimitives.FSharpEqualityComparer(), el.Item2, this.reference.Item2)) || el.Item3 != this.reference.Item3;
       }
 
       public Tuple<int, AMSR.interval, int> reference;
@@ -1876,10 +1805,9 @@ namespace Analysis
 
       public override double Invoke(double acc, Tuple<int, AMSR.interval, int> el)
       {
-        AMSR.interval item = el.Item2;
         // Adds the upper bound of each interval. For [0.1,0.4] and [0.2,0.5], starting from 0, the
         // result is 0.9.
-        return acc + item.upperBound;
+        return acc + el.Item2.upperBound;
       }
     }
 
@@ -1893,15 +1821,8 @@ namespace Analysis
 
       public override bool Invoke(Tuple<int, AMSR.interval, int> el)
       {
-        IEqualityComparer fSharpEqualityComparer = LanguagePrimitives.FSharpEqualityComparer();
-        int item = el.Item1;
-        AMSR.interval item2 = el.Item2;
-        int item3 = el.Item3;
-        int item4 = this.reference.Item1;
-        AMSR.interval item5 = this.reference.Item2;
-        int item6 = this.reference.Item3;
         // Same rule: only the tuple equal to reference in all three parts is dropped.
-        return !(item == item4 ? LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(fSharpEqualityComparer, item2, item5) : false) || item3 != item6;
+        return !(el.Item1 == this.reference.Item1 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(LanguagePrimitives.FSharpEqualityComparer(), el.Item2, this.reference.Item2)) || el.Item3 != this.reference.Item3;
       }
 
       public Tuple<int, AMSR.interval, int> reference;
@@ -1916,9 +1837,8 @@ namespace Analysis
 
       public override double Invoke(double acc, Tuple<int, AMSR.interval, int> el)
       {
-        AMSR.interval item = el.Item2;
         // Lower-bound sum, as in IntervalLowerFold.
-        return acc + item.lowerBound;
+        return acc + el.Item2.lowerBound;
       }
     }
 
@@ -1932,15 +1852,8 @@ namespace Analysis
 
       public override bool Invoke(Tuple<int, AMSR.interval, int> el)
       {
-        IEqualityComparer fSharpEqualityComparer = LanguagePrimitives.FSharpEqualityComparer();
-        int item = el.Item1;
-        AMSR.interval item2 = el.Item2;
-        int item3 = el.Item3;
-        int item4 = this.reference.Item1;
-        AMSR.interval item5 = this.reference.Item2;
-        int item6 = this.reference.Item3;
         // Same rule: only the tuple equal to reference in all three parts is dropped.
-        return !(item == item4 ? LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(fSharpEqualityComparer, item2, item5) : false) || item3 != item6;
+        return !(el.Item1 == this.reference.Item1 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(LanguagePrimitives.FSharpEqualityComparer(), el.Item2, this.reference.Item2)) || el.Item3 != this.reference.Item3;
       }
 
       public Tuple<int, AMSR.interval, int> reference;
@@ -1955,9 +1868,8 @@ namespace Analysis
 
       public override double Invoke(double acc, Tuple<int, AMSR.interval, int> el)
       {
-        AMSR.interval item = el.Item2;
         // Upper-bound sum, as in IntervalUpperFold.
-        return acc + item.upperBound;
+        return acc + el.Item2.upperBound;
       }
     }
 
@@ -2111,11 +2023,8 @@ namespace Analysis
 
       public override bool Invoke(Tuple<int, AMSR.interval, int> tupledArg)
       {
-        int item = tupledArg.Item1;
-        AMSR.interval item2 = tupledArg.Item2;
-        int item3 = tupledArg.Item3;
         // Selects entries leaving stateValue. The interval and target are ignored.
-        return item == stateValue;
+        return tupledArg.Item1 == stateValue;
       }
 
       public int stateValue;
@@ -2130,8 +2039,7 @@ namespace Analysis
 
       public override int Invoke(Tuple<int, AMSR.interval, int> tuple)
       {
-        int item = tuple.Item3;
-        return item;
+        return tuple.Item3;
       }
     }
 
@@ -2146,11 +2054,8 @@ namespace Analysis
 
       public override bool Invoke(Tuple<int, AMSR.interval, int> tupledArg)
       {
-        int item = tupledArg.Item1;
-        AMSR.interval item2 = tupledArg.Item2;
-        int item3 = tupledArg.Item3;
         // Matches the transitions from stateValue to targetValue.
-        return item == stateValue && item3 == targetValue;
+        return tupledArg.Item1 == stateValue && tupledArg.Item3 == targetValue;
       }
 
       public int stateValue;
@@ -2168,11 +2073,8 @@ namespace Analysis
 
       public override bool Invoke(Tuple<int, AMSR.interval, int> tupledArg)
       {
-        int item = tupledArg.Item1;
-        AMSR.interval item2 = tupledArg.Item2;
-        int item3 = tupledArg.Item3;
         // Selects entries leaving stateValue. The interval and target are ignored.
-        return item == stateValue;
+        return tupledArg.Item1 == stateValue;
       }
 
       public int stateValue;
@@ -2209,12 +2111,9 @@ namespace Analysis
       /// </summary>
       public override Tuple<int, TValue, int> Invoke(Tuple<AMSR.multiset, TValue, AMSR.multiset> tupledArg)
       {
-        AMSR.multiset item = tupledArg.Item1;
-        TValue item2 = tupledArg.Item2;
-        AMSR.multiset item3 = tupledArg.Item3;
         // Both endpoints must occur in chain.stateSpace, because findIndex raises an exception
         // when no state matches.
-        return new Tuple<int, TValue, int>(ArrayModule.findIndex(new IndexFinderFirst(item), this.chain.stateSpace), item2, ArrayModule.findIndex(new IndexFinderSecond(item3), this.chain.stateSpace));
+        return new Tuple<int, TValue, int>(ArrayModule.findIndex(new IndexFinderFirst(tupledArg.Item1), this.chain.stateSpace), tupledArg.Item2, ArrayModule.findIndex(new IndexFinderSecond(tupledArg.Item3), this.chain.stateSpace));
       }
 
       public AMSR.ab_markov_chain chain;
@@ -2309,8 +2208,7 @@ namespace Analysis
 
       public override AMSR.multiset Invoke(Tuple<AMSR.multiset, AMSR.interval, AMSR.multiset> tuple)
       {
-        AMSR.multiset item = tuple.Item3;
-        return item;
+        return tuple.Item3;
       }
     }
 
@@ -2324,8 +2222,7 @@ namespace Analysis
 
       public override bool Invoke(Tuple<AMSR.multiset, AMSR.interval, AMSR.multiset> tuple)
       {
-        AMSR.multiset item = tuple.Item1;
-        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item, firstState);
+        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item1, firstState);
       }
 
       public AMSR.multiset firstState;
@@ -2437,20 +2334,8 @@ namespace Analysis
 
       public override bool Invoke(Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset> tuple)
       {
-        AMSR.multiset item = tuple.Item4;
-        AMSR.multiset item2 = tuple.Item1;
-        bool result;
         // Both the first and the fourth items must match. A match on only one of them gives false.
-        if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item2, firstState) && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item, secondState))
-        {
-          result = true;
-        }
-        else
-        {
-          result = false;
-        }
-
-        return result;
+        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item1, firstState) && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item4, secondState);
       }
 
       public AMSR.multiset firstState;
@@ -2529,20 +2414,8 @@ namespace Analysis
 
       public override bool Invoke(Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset> tuple)
       {
-        AMSR.multiset item = tuple.Item4;
-        AMSR.multiset item2 = tuple.Item1;
-        bool result;
         // Both the first and the fourth items must match structurally.
-        if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item2, firstState) && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item, secondState))
-        {
-          result = true;
-        }
-        else
-        {
-          result = false;
-        }
-
-        return result;
+        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item1, firstState) && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item4, secondState);
       }
 
       public AMSR.multiset firstState;
@@ -2624,20 +2497,8 @@ namespace Analysis
 
       public override bool Invoke(Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset> tuple)
       {
-        AMSR.multiset item = tuple.Item4;
-        AMSR.multiset item2 = tuple.Item1;
-        bool result;
         // Both the first and the fourth items must match structurally.
-        if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item2, firstState) && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item, secondState))
-        {
-          result = true;
-        }
-        else
-        {
-          result = false;
-        }
-
-        return result;
+        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item1, firstState) && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item4, secondState);
       }
 
       public AMSR.multiset firstState;
@@ -2685,8 +2546,7 @@ namespace Analysis
 
       public override AMSR.multiset Invoke(Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset> tuple)
       {
-        AMSR.multiset item = tuple.Item4;
-        return item;
+        return tuple.Item4;
       }
     }
 
@@ -2700,8 +2560,7 @@ namespace Analysis
 
       public override bool Invoke(Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset> tuple)
       {
-        AMSR.multiset item = tuple.Item1;
-        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item, firstState);
+        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item1, firstState);
       }
 
       public AMSR.multiset firstState;
@@ -2718,20 +2577,8 @@ namespace Analysis
 
       public override bool Invoke(Tuple<AMSR.multiset, int, AMSR.interval, AMSR.multiset> tuple)
       {
-        AMSR.multiset item = tuple.Item4;
-        AMSR.multiset item2 = tuple.Item1;
-        bool result;
         // Both the first and the fourth items must match structurally.
-        if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item2, firstState) && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(item, secondState))
-        {
-          result = true;
-        }
-        else
-        {
-          result = false;
-        }
-
-        return result;
+        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item1, firstState) && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(tuple.Item4, secondState);
       }
 
       public AMSR.multiset firstState;
@@ -2751,17 +2598,7 @@ namespace Analysis
       /// </summary>
       public override bool Invoke(bool acc, int el1, int el2)
       {
-        bool result;
-        if (acc)
-        {
-          result = el1 == el2;
-        }
-        else
-        {
-          result = false;
-        }
-
-        return result;
+        return acc && el1 == el2;
       }
     }
 
@@ -3009,17 +2846,7 @@ namespace Analysis
       /// </summary>
       public override bool Invoke(bool acc, int el1, int el2)
       {
-        bool result;
-        if (acc)
-        {
-          result = el1 <= el2;
-        }
-        else
-        {
-          result = false;
-        }
-
-        return result;
+        return acc && el1 <= el2;
       }
     }
 
