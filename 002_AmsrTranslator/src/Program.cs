@@ -47,15 +47,15 @@ public static partial class Program
       prop = properties[i];
       // AppendLine ends this line with Environment.NewLine, while the query lines end with a
       // literal "\n".
-      Microsoft.FSharp.Core.Operators.ignore<System.Text.StringBuilder>(contents.AppendLine(("// " + prop.decl_string)));
-      Microsoft.FSharp.Core.Operators.ignore<System.Text.StringBuilder>(contents.Append("Pmax=? [ F"));
+      contents.AppendLine(("// " + prop.decl_string));
+      contents.Append("Pmax=? [ F");
       // decl_string is pasted in verbatim inside parentheses. It must already be valid in the
       // checker's property syntax, because nothing here escapes it.
-      Microsoft.FSharp.Core.Operators.ignore<System.Text.StringBuilder>(contents.Append(((" ( " + prop.decl_string) + " ) ")));
-      Microsoft.FSharp.Core.Operators.ignore<System.Text.StringBuilder>(contents.Append("]\n"));
-      Microsoft.FSharp.Core.Operators.ignore<System.Text.StringBuilder>(contents.Append("Pmin=? [ F"));
-      Microsoft.FSharp.Core.Operators.ignore<System.Text.StringBuilder>(contents.Append(((" ( " + prop.decl_string) + " ) ")));
-      Microsoft.FSharp.Core.Operators.ignore<System.Text.StringBuilder>(contents.Append("]\n"));
+      contents.Append(((" ( " + prop.decl_string) + " ) "));
+      contents.Append("]\n");
+      contents.Append("Pmin=? [ F");
+      contents.Append(((" ( " + prop.decl_string) + " ) "));
+      contents.Append("]\n");
     }
     // The query text is complete before either file is opened, so a bad property cannot leave a
     // half-written .pctl.

@@ -225,10 +225,6 @@ namespace Microsoft.FSharp.Core
             throw new FailureException(message);
         }
 
-        public static void ignore<T>(T value)
-        {
-        }
-
         public static class OperatorIntrinsics
         {
             /// <summary>start, start + step, … up to and including stop.</summary>
